@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class SandwormBodyCollider : MonoBehaviour 
+{
+    public Sandworm sandworm;
+
+    void OnCollisionEnter(Collision collision) 
+    {
+        sandworm.OnCollisionEnter(collision);
+    }
+}

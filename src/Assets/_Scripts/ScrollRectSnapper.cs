@@ -1,0 +1,135 @@
+using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.EventSystems;
+
+public class ScrollRectSnapper : MonoBehaviour, IDragHandler, IEventSystemHandler, IBeginDragHandler, IEndDragHandler
+{
+    public float snapSpeed = 7f;
+    public bool compensateForInertia = true;
+    public float minSnapDistance = 60f;
+    private ScrollRect mScrollRect;
+    private bool mDragging;
+    private GameObject mSnappingObject;
+    private float mInitialInertia;
+    private float mDragDirection;
+
+    public GameObject snappedObject
+    {
+        set
+        {
+            mSnappingObject = value;
+        }
+
+        get
+        {
+            return mSnappingObject;
+        }
+    }
+
+
+    void Awake()
+    {
+        mScrollRect = GetComponent<ScrollRect>();
+        mInitialInertia = mScrollRect.decelerationRate;
+        if (!compensateForInertia) mScrollRect.inertia = false;
+        mSnappingObject = FindSnapObject();
+    }
+
+    public void OnDrag(PointerEventData eventData)
+    {
+        // Drag has started and is until the pointer release
+        mDragging = true;
+        mScrollRect.decelerationRate = mInitialInertia;
+    }
+
+    public void OnBeginDrag(PointerEventData eventData)
+    {
+        mDragging = true;
+        mScrollRect.decelerationRate = mInitialInertia;
+    }
+
+    public void OnEndDrag(PointerEventData eventData)
+    {
+        if (mDragging)
+        {
+            mDragDirection = Mathf.Sign(eventData.position.x - eventData.pressPosition.x);
+            mSnappingObject = FindSnapObject(-mDragDirection);
+        }
+
+        mDragging = false;
+    }
+
+    void Update()
+    {
+        if (!mDragging && mSnappingObject != null)
+        {
+            if (mScrollRect.decelerationRate > 0f && compensateForInertia)
+            {
+                mScrollRect.decelerationRate -= Time.deltaTime * mInitialInertia * 2f;
+                
+                if (mScrollRect.decelerationRate < 0f)
+                {
+                    mScrollRect.decelerationRate = 0f;
+                    mSnappingObject = FindSnapObject(-mDragDirection);
+                }
+            }
+            else
+            {
+                var step = Mathf.Abs(mSnappingObject.transform.localPosition.x + mScrollRect.content.localPosition.x);
+                var deltaTime = Time.deltaTime;
+                
+                // dial in snapping at the end
+                if (step < 0.01f)
+                {
+                    mDragging = false;
+                    deltaTime = 1f;
+                }
+
+                var sign = Mathf.Sign(mSnappingObject.transform.localPosition.x + mScrollRect.content.localPosition.x);
+                mScrollRect.content.localPosition = mScrollRect.content.localPosition + Vector3.left * step * deltaTime* sign * snapSpeed;
+            }
+        }
+    }
+
+    void OnDisable()
+    {
+        mSnappingObject = null;
+        mDragging = false;
+        mInitialInertia = mScrollRect.decelerationRate;
+    }
+
+    void OnEnable()
+    {
+        mInitialInertia = mScrollRect.decelerationRate;
+        mSnappingObject = FindSnapObject();
+    }
+
+    GameObject FindSnapObject(float direction = 0f)
+    {
+        var snapObject = (GameObject)null;
+        var minDistance = float.MaxValue;
+
+        for (int i = 0; i < mScrollRect.content.childCount; i++)
+        {
+            var t = mScrollRect.content.GetChild(i);
+            var step = Mathf.Abs(t.localPosition.x + mScrollRect.content.localPosition.x);
+            var sign = Mathf.Sign(t.localPosition.x + mScrollRect.content.localPosition.x);
+
+            if (step < minDistance)
+            {
+                if (Mathf.Approximately(direction, 0f) || 
+                    (Mathf.Approximately(direction, sign) && step > minSnapDistance))
+                {
+                    minDistance = step;
+                    snapObject = t.gameObject;
+                }
+            }
+        }
+
+        // if no correct one was found, try and find the closest one
+        if (!Mathf.Approximately(direction, 0f) && snapObject == null)
+            snapObject = FindSnapObject();
+
+        return snapObject;
+    }
+}
