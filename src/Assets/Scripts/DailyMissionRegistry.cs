@@ -45,7 +45,7 @@ public class DailyMissionRegistry : MonoBehaviour
 		return null;
 	}
 
-	public void RegisterProgress(string registrationId, int progressAmount)
+	public void RegisterProgress(string registrationId, int progressAmount = 1)
 	{
 		bool isActiveMission = IsMissionActive(registrationId);
 

@@ -52,13 +52,13 @@ public class GameData : MonoBehaviour {
 			mCoinMultiplier = Mathf.Min(5, mCoinMultiplier); }
 	}
 	
-	public static int kCommonCost;
-	public static int kUncommonCost;
-	public static int kRareCost;
-	public static int kRerollCost;
-	public static int kVideoReward;
-	public static float kDifficultyCap;
-	public static float kDifficultyIncrease;
+	public static int kCommonCost = 100;
+	public static int kUncommonCost = 300;
+	public static int kRareCost = 600;
+	public static int kRerollCost = 50;
+	public static int kVideoReward = 25;
+	public static float kDifficultyCap = 2f;
+	public static float kDifficultyIncrease = 0.005f;
 
 	List<int> mUnlockedCharacters = new List<int>();
 	List<int> mUnlockedLaunchers = new List<int>();

@@ -1,0 +1,4 @@
+public interface ILocalizedDataSource
+{
+	string ProvideDataForLocalizedText(string key, string text);
+}

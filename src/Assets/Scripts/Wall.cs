@@ -1,0 +1,4 @@
+public static class Wall
+{
+	public static int side = -1;
+}

@@ -1,0 +1,13 @@
+// Stand-in for UnityEngine.Debug: log lines go to Host.log and Host.onLog.
+using System;
+
+namespace UnityEngine {
+
+public static class Debug {
+	public static void Log(object message) { Host.Write(message == null ? "Null" : message.ToString()); }
+	public static void LogWarning(object message) { Host.Write("Warning: " + message); }
+	public static void LogError(object message) { Host.Write("Error: " + message); }
+	public static void DrawLine(Vector3 start, Vector3 end) { }
+}
+
+}
