@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Collider, BoxCollider, CapsuleCollider, MeshCollider, Collision and Collision2D: colliders as world-space boxes.
+// Stand-in for UnityEngine.Collider, BoxCollider, CapsuleCollider, MeshCollider, Collision and Collision2D: colliders as boxes (Mesh ones never touch).
 using System;
 using System.Collections.Generic;
 

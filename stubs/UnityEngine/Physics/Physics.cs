@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Physics and LayerMask: gravity, layer pairs, and the fixed step that moves bodies and reports contacts.
+// Stand-in for UnityEngine.Physics and LayerMask: gravity, layer pairs, and the fixed step that moves bodies and reports contacts (colliders as boxes turned about z).
 using System;
 using System.Collections.Generic;
 
@@ -7,20 +7,26 @@ namespace UnityEngine {
 public struct LayerMask {
 	static readonly string[] sNames = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "", "Sky" };
 
-	public static int NameToLayer(string layerName) { return Array.IndexOf(sNames, layerName); }
+	public static int NameToLayer(string layerName) { return string.IsNullOrEmpty(layerName) ? -1 : Array.IndexOf(sNames, layerName); }
 }
 
 public static class Physics {
 	public static Vector3 gravity = new Vector3(0f, -9.81f, 0f);
 	static int[] sIgnored = new int[32];
 
-	struct Entry { public Collider c; public Rigidbody rb; public GameObject go; public Vector3 min, max; public int layer; }
+	struct Entry {
+		public Collider c; public Rigidbody rb; public GameObject go; public int layer;
+		public Vector3 min, max, center;
+		public Vector2 ax, ay;
+		public float ex, ey;
+	}
 
 	static List<Entry> sEntries = new List<Entry>();
 	static HashSet<long> sTouching = new HashSet<long>(), sNow = new HashSet<long>();
 	static List<Entry> sEnterA = new List<Entry>(), sEnterB = new List<Entry>();
 
 	public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true) {
+		if (layer1 < 0 || layer1 > 31 || layer2 < 0 || layer2 > 31) { Debug.LogError("Layer numbers must be between 0 and 31"); return; }
 		if (ignore) { sIgnored[layer1] |= 1 << layer2; sIgnored[layer2] |= 1 << layer1; }
 		else { sIgnored[layer1] &= ~(1 << layer2); sIgnored[layer2] &= ~(1 << layer1); }
 	}
@@ -40,8 +46,7 @@ public static class Physics {
 		for (int i = 0; i < Collider.all.Count; ++i) {
 			Collider c = Collider.all[i];
 			if (!c.enabled || !c.touches || !c.gameObject.activeInHierarchy) continue;
-			Bounds b = c.bounds;
-			sEntries.Add(new Entry { c = c, rb = c.attachedRigidbody, go = c.gameObject, min = b.min, max = b.max, layer = c.gameObject.layer });
+			sEntries.Add(Make(c));
 		}
 
 		sNow.Clear();
@@ -78,11 +83,37 @@ public static class Physics {
 		}
 	}
 
-	static bool Overlap(Entry a, Entry b, float slack) {
-		return a.min.x < b.max.x + slack && b.min.x < a.max.x + slack
-			&& a.min.y < b.max.y + slack && b.min.y < a.max.y + slack
-			&& a.min.z <= b.max.z + slack && b.min.z <= a.max.z + slack;
+	static Entry Make(Collider c) {
+		Transform t = c.transform;
+		Vector3 s = t.lossyScale, size = c.LocalSize();
+		Quaternion q = t.rotation;
+		Entry e = new Entry { c = c, rb = c.attachedRigidbody, go = c.gameObject, layer = c.gameObject.layer & 31 };
+		e.center = Renderer.Point(t, c.LocalCenter());
+		e.ax = q * Vector3.right;
+		e.ay = q * Vector3.up;
+		e.ex = Mathf.Abs(size.x * s.x) * 0.5f;
+		e.ey = Mathf.Abs(size.y * s.y) * 0.5f;
+		Vector3 ext = new Vector3(Mathf.Abs(e.ax.x) * e.ex + Mathf.Abs(e.ay.x) * e.ey, Mathf.Abs(e.ax.y) * e.ex + Mathf.Abs(e.ay.y) * e.ey, Mathf.Abs(size.z * s.z) * 0.5f);
+		e.min = e.center - ext;
+		e.max = e.center + ext;
+		return e;
 	}
+
+	static bool Overlap(Entry a, Entry b, float slack) {
+		if (!(a.min.x < b.max.x + slack && b.min.x < a.max.x + slack
+			&& a.min.y < b.max.y + slack && b.min.y < a.max.y + slack
+			&& a.min.z <= b.max.z + slack && b.min.z <= a.max.z + slack)) return false;
+		Vector2 d = b.center - a.center;
+		return Within(a, b, d, a.ax, slack) && Within(a, b, d, a.ay, slack) && Within(a, b, d, b.ax, slack) && Within(a, b, d, b.ay, slack);
+	}
+
+	static bool Within(Entry a, Entry b, Vector2 d, Vector2 axis, float slack) {
+		float ra = a.ex * Mathf.Abs(Dot(a.ax, axis)) + a.ey * Mathf.Abs(Dot(a.ay, axis));
+		float rb = b.ex * Mathf.Abs(Dot(b.ax, axis)) + b.ey * Mathf.Abs(Dot(b.ay, axis));
+		return Mathf.Abs(Dot(d, axis)) < ra + rb + slack;
+	}
+
+	static float Dot(Vector2 a, Vector2 b) { return a.x * b.x + a.y * b.y; }
 
 	static void PushOut(int wall, int moving) {
 		Entry w = sEntries[wall], m = sEntries[moving];
@@ -102,6 +133,7 @@ public static class Physics {
 			if (e.rb != rb) continue;
 			e.min += push;
 			e.max += push;
+			e.center += push;
 			sEntries[k] = e;
 		}
 	}

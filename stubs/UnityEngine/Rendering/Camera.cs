@@ -49,7 +49,7 @@ public sealed class Camera : Behaviour {
 	}
 
 	internal bool Sees(Bounds b, int layer) {
-		if ((cullingMask & (1 << layer)) == 0) return false;
+		if ((cullingMask & (1 << (layer & 31))) == 0) return false;
 		Vector3 c = transform.position;
 		float h = orthographicSize, w = h * aspect;
 		Vector3 mn = b.min, mx = b.max;

@@ -5,6 +5,7 @@ using UnityEngine.Events;
 namespace UnityEngine.UI {
 
 public class Button : MonoBehaviour {
+	[Serializable]
 	public class ButtonClickedEvent : UnityEvent { }
 
 	public bool interactable = true;

@@ -7,6 +7,7 @@ namespace UnityEngine.Events {
 public delegate void UnityAction();
 public delegate void UnityAction<T0>(T0 arg0);
 
+[Serializable]
 public class UnityEvent {
 	List<UnityAction> m_Calls = new List<UnityAction>();
 
@@ -19,6 +20,7 @@ public class UnityEvent {
 	}
 }
 
+[Serializable]
 public class UnityEvent<T0> {
 	List<UnityAction<T0>> m_Calls = new List<UnityAction<T0>>();
 

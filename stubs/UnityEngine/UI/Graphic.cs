@@ -19,7 +19,6 @@ public abstract class Graphic : MonoBehaviour {
 public abstract class MaskableGraphic : Graphic {
 }
 
-[RequireComponent(typeof(CanvasRenderer))]
 public class Text : MaskableGraphic {
 	public string text = "";
 	public int fontSize = 14;
@@ -39,7 +38,6 @@ public class Text : MaskableGraphic {
 	}
 }
 
-[RequireComponent(typeof(CanvasRenderer))]
 public class Image : MaskableGraphic {
 	public Sprite sprite;
 

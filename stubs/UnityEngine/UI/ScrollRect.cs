@@ -6,6 +6,7 @@ using UnityEngine.EventSystems;
 namespace UnityEngine.UI {
 
 public class ScrollRect : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler {
+	[Serializable]
 	public class ScrollRectEvent : UnityEvent<Vector2> { }
 
 	public RectTransform content;
