@@ -73,6 +73,8 @@ public static class Physics {
 
 		for (int i = 0; i < sEnterA.Count; ++i) {
 			Entry a = sEnterA[i], b = sEnterB[i];
+			if (!a.go.activeInHierarchy || !b.go.activeInHierarchy) continue;
+			if (a.rb != null && !a.rb.isKinematic && (b.rb == null || b.rb.isKinematic)) { Entry s = a; a = b; b = s; }
 			if (a.c.isTrigger || b.c.isTrigger) {
 				Send(a, "OnTriggerEnter", b.c);
 				Send(b, "OnTriggerEnter", a.c);
