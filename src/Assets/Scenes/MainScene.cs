@@ -303,7 +303,7 @@ public static class MainScene
 		GameObject chaser = Obj("Chaser", sPrefabs);
 		Box(chaser, 28f, 28f);
 		Chaser component = chaser.AddComponent<Chaser>();
-		component.chaseSpeed = 40f;
+		component.chaseSpeed = 100f;
 		component.beamPrefab = beam.GetComponent<Beam>();
 		component.mainSprite = SR(Obj("chase_a", chaser), "chase_a", 32, 32, 2);
 		component.centerSprite = SR(Obj("chase_a_center", chaser), "chase_a_center", 12, 12, 3);
