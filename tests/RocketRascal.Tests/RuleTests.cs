@@ -238,4 +238,56 @@ public class RuleTests : SceneTest
 		Restart();
 		Assert.True(GameData.instance.IsLauncherUnlocked(5));
 	}
+
+	[Fact]
+	public void AChasersBeamKillsTheRascal()
+	{
+		Play();
+		Avatar rascal = GameObject.Find("Avatar").GetComponent<Avatar>();
+		LevelDirector director = GameObject.Find("Scene").GetComponent<LevelDirector>();
+		Beam beam = UnityEngine.Object.Instantiate(director.chaserPrefab.GetComponent<Chaser>().beamPrefab);
+		beam.name = "Beam";
+		beam.transform.position = rascal.transform.position + Vector3.left * 120f;
+		for (int i = 0; i < 60 && !rascal.eaten; i++)
+		{
+			Host.Frames(1);
+		}
+		Assert.True(rascal.eaten);
+		Assert.True(Logged("Analytics: KilledViaBeam"));
+	}
+
+	[Fact]
+	public void ARocketKnocksAChasingWormBack()
+	{
+		Play();
+		Transform rascal = GameObject.Find("Avatar").transform;
+		rascal.GetComponent<Rigidbody>().isKinematic = true;
+		rascal.position = new Vector3(0f, 200f, 0f);
+		Transform worms = GameObject.Find("Worms").transform;
+		Sandworm worm = null;
+		for (int i = 0; i < 3000 && worm == null; i++)
+		{
+			Host.Frames(1);
+			for (int w = 0; w < worms.childCount; w++)
+			{
+				Sandworm candidate = worms.GetChild(w).GetComponent<Sandworm>();
+				float below = rascal.position.y - candidate.head.position.y;
+				if (!candidate.Charging() && candidate.head.position.y > -15f && below > 40f && below < 150f)
+				{
+					worm = candidate;
+				}
+			}
+		}
+		Assert.NotNull(worm);
+		Vector3 head = Camera.main.WorldToScreenPoint(worm.head.position);
+		Host.Tap(head.x, head.y);
+		for (int i = 0; i < 60 && !Logged("Audio: play SandwormHit"); i++)
+		{
+			Host.Frames(1);
+		}
+		Assert.True(Logged("Audio: play SandwormHit"));
+		float hitY = worm.transform.position.y;
+		Host.Frames(10);
+		Assert.True(worm.transform.position.y < hitY);
+	}
 }
