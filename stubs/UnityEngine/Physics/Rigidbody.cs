@@ -1,10 +1,8 @@
-// Stand-in for UnityEngine.Rigidbody and ForceMode: a body moved by Physics.Simulate each fixed step.
+// Stand-in for UnityEngine.Rigidbody: a body moved by Physics.Simulate each fixed step.
 using System;
 using System.Collections.Generic;
 
 namespace UnityEngine {
-
-public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
 
 public sealed class Rigidbody : Component {
 	public float mass = 1f;
@@ -23,24 +21,12 @@ public sealed class Rigidbody : Component {
 
 	public Vector3 position { get { return transform.position; } set { transform.position = value; } }
 
-	public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force) {
-		if (isKinematic) return;
-		switch (mode) {
-			case ForceMode.Force: mForce += force; break;
-			case ForceMode.Acceleration: mForce += force * mass; break;
-			case ForceMode.Impulse: velocity += force / mass; break;
-			case ForceMode.VelocityChange: velocity += force; break;
-		}
+	public void AddForce(Vector3 force) {
+		if (!isKinematic) mForce += force;
 	}
 
-	public void AddTorque(Vector3 torque, ForceMode mode = ForceMode.Force) {
-		if (isKinematic) return;
-		switch (mode) {
-			case ForceMode.Force: mTorque += torque; break;
-			case ForceMode.Acceleration: mTorque += torque * mass; break;
-			case ForceMode.Impulse: angularVelocity += torque / mass; break;
-			case ForceMode.VelocityChange: angularVelocity += torque; break;
-		}
+	public void AddTorque(Vector3 torque) {
+		if (!isKinematic) mTorque += torque;
 	}
 
 	internal void Integrate(float dt) {
