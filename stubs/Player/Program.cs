@@ -30,6 +30,7 @@ public static class Program
 				Console.WriteLine("? " + line + "  (commands: frames N, tap X Y, press NAME, drag NAME DX, key NAME, seed N, screen, quit)");
 			}
 		}
+		Host.Quit();
 		return 0;
 	}
 

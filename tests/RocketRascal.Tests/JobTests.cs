@@ -752,6 +752,18 @@ public class JobTests : SceneTest
 		data = GameData.instance;
 		Assert.Equal(saved, new List<object> { data.coins, data.NumUnlocks(), data.chosenCharacter, data.chosenLauncher, data.highScore, data.musicEnabled,
 			string.Join(",", DailyMissionRegistry.instance.AllMissionData()), DailyMissionRegistry.instance.NumActiveMissions });
+
+		// a pack bought and used just before the app quits
+		Host.Frames(60);
+		Host.Press("Customize");
+		Host.Press("Unlock");
+		Host.Press("Common");
+		Host.Frames(150);
+		Host.Press("Use");
+		saved = new List<object> { GameData.instance.coins, GameData.instance.chosenCharacter, GameData.instance.chosenLauncher };
+		Host.Quit();
+		Host.Start("Main");
+		Assert.Equal(saved, new List<object> { GameData.instance.coins, GameData.instance.chosenCharacter, GameData.instance.chosenLauncher });
 	}
 
 	[Fact]

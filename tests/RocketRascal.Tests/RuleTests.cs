@@ -103,6 +103,20 @@ public class RuleTests : SceneTest
 	}
 
 	[Fact]
+	public void AMissionSavedBelowItsVariantsGoalIsNotCompleteAfterARestart()
+	{
+		Registry.ClearMissions();
+		DailyMission pacifist = Activate("Pacifist", 1, DailyMission.kRewardCoins);
+		Registry.RegisterProgress("Pacifist", 4);
+		Registry.Save();
+
+		Host.Start("Main");
+		pacifist = Registry.FindMission("Pacifist");
+		Assert.Equal(4, pacifist.progress);
+		Assert.False(pacifist.isComplete);
+	}
+
+	[Fact]
 	public void EachDayAwayLowersBothMultipliersDownToOneAndANewDayFillsTheMissions()
 	{
 		GameData.instance.scoreMultiplier = 5;

@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using Xunit;
@@ -11,8 +13,31 @@ public abstract class SceneTest : IDisposable
 {
 	readonly string mDir = Path.Combine(Path.GetTempPath(), "rascal-tests", Guid.NewGuid().ToString("N"));
 
+	// the game's static numbers and switches as a fresh launch has them, since the tests share one process
+	static readonly List<KeyValuePair<FieldInfo, object>> sLaunchStatics = LaunchStatics();
+
+	static List<KeyValuePair<FieldInfo, object>> LaunchStatics()
+	{
+		var values = new List<KeyValuePair<FieldInfo, object>>();
+		foreach (Type type in typeof(Game).Assembly.GetTypes())
+		{
+			foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+			{
+				if (!type.ContainsGenericParameters && !field.IsLiteral && !field.IsInitOnly && field.FieldType.IsValueType)
+				{
+					values.Add(new KeyValuePair<FieldInfo, object>(field, field.GetValue(null)));
+				}
+			}
+		}
+		return values;
+	}
+
 	protected SceneTest()
 	{
+		foreach (KeyValuePair<FieldInfo, object> launch in sLaunchStatics)
+		{
+			launch.Key.SetValue(null, launch.Value);
+		}
 		Directory.CreateDirectory(mDir);
 		Host.prefsPath = Path.Combine(mDir, "PlayerPrefs.txt");
 		Host.onLog = null;

@@ -252,11 +252,11 @@ public class DailyMissionRegistry : MonoBehaviour
                 int firstIndex = i * 3;
                 if (firstIndex + 2 < data.Count) {
                     mission.ResetProgress();
+                    mission.activeVariant = data[firstIndex + 1];
+                    mission.reward = data[firstIndex + 2];
                     if (data[firstIndex] > 0) {
                         mission.SetProgress(data[firstIndex], false);
                     }
-                    mission.activeVariant = data[firstIndex + 1];
-                    mission.reward = data[firstIndex + 2];
                 }
             }
         }

@@ -37,6 +37,25 @@ public class Game : MonoBehaviour
 		}
 	}
 
+	void OnApplicationPause(bool paused)
+	{
+		if (paused)
+		{
+			SaveProgress();
+		}
+	}
+
+	void OnApplicationQuit()
+	{
+		SaveProgress();
+	}
+
+	void SaveProgress()
+	{
+		GameData.instance.Save();
+		DailyMissionRegistry.instance.Save();
+	}
+
 	public void PlayButtonSFX()
 	{
 		SoundManager.instance.PlayEffect("ButtonPress", false);

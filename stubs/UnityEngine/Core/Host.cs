@@ -28,6 +28,13 @@ public static class Host {
 		PlayerLoop.LoadNow(scene);
 	}
 
+	// As the player does when the app goes to the background and then closes.
+	public static void Quit() {
+		foreach (GameObject go in GameObject.sAll.ToArray()) if (go.mActiveInHierarchy) PlayerLoop.SendMessage(go, "OnApplicationPause", true);
+		foreach (GameObject go in GameObject.sAll.ToArray()) if (go.mActiveInHierarchy) PlayerLoop.SendMessage(go, "OnApplicationQuit", null);
+		PlayerPrefs.Save();
+	}
+
 	public static void Frames(int n) {
 		for (int i = 0; i < n; i++) PlayerLoop.Frame();
 	}
