@@ -693,11 +693,19 @@ public class JobTests : SceneTest
 	{
 		GameData.instance.coins = 12345;
 		GameData.instance.highScore = 67890;
+		GameData.instance.Save();
+		Restart();
 		string[][] visits = {
 			new[] { "Options" }, new[] { "Credits" }, new[] { "Close", "Close", "Missions" }, new[] { "Close", "Customize" },
 			new[] { "Unlock" }, new[] { "Close", "Close" },
 		};
-		var shown = new List<string> { Screen() };
+		var shown = new List<string>();
+		// the intro fades the coins and the high score in and out in turn
+		for (int i = 0; i < 16; i++)
+		{
+			Host.Frames(30);
+			shown.Add(Screen());
+		}
 		foreach (string[] presses in visits)
 		{
 			foreach (string press in presses)

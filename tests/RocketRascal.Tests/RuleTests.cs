@@ -51,6 +51,7 @@ public class RuleTests : SceneTest
 		Assert.Equal(reward == DailyMission.kRewardCoins ? 200 : 0, GameData.instance.coins);
 		Assert.Equal(reward == DailyMission.kRewardCoinMultiplier ? 5 : 4, GameData.instance.coinMultiplier);
 		Assert.Equal(reward == DailyMission.kRewardScoreMultiplier ? 5 : 4, GameData.instance.scoreMultiplier);
+		Host.Frames(30);
 		Assert.Contains("Popup", Menus());
 		Assert.Equal(rockets.FullDescription(), ChildText("Popup"));
 	}

@@ -8,8 +8,8 @@ using UnityEngine.UI;
 
 public static class MainScene
 {
-	// layers: 8 "Sky" (named by the engine), the rest by number
-	const int kSky = 8, kAvatar = 9, kRocket = 10, kBackground = 11;
+	// layers: 8 "Sky" (named by the engine), the rest by number; Background is seen by Parallax2Camera, Sky and FarBackground by Parallax3Camera
+	const int kSky = 8, kAvatar = 9, kRocket = 10, kBackground = 11, kFarBackground = 12;
 	// LevelDirector scales the cameras by 1.775 / (640 / 1136): 72 becomes 227, so a worm at the screen's bottom edge can reach the rascal
 	const float kBaseOrthographicSize = 72f;
 	const float kWallX = 145f;
@@ -35,6 +35,7 @@ public static class MainScene
 		for (int i = 0; i < 32; i++) {
 			Physics.IgnoreLayerCollision(kSky, i);
 			Physics.IgnoreLayerCollision(kBackground, i);
+			Physics.IgnoreLayerCollision(kFarBackground, i);
 		}
 		Physics.IgnoreLayerCollision(kAvatar, kRocket);
 		Physics.IgnoreLayerCollision(kRocket, kRocket);
@@ -60,7 +61,7 @@ public static class MainScene
 		GameObject pools = Obj("Pools", null);
 		ObjectPool blurPool = Pool(pools, "MotionBlurPool", MakeBlurOrb());
 		ObjectPool rocketPool = Pool(pools, "RocketPool", MakeRocket("Rocket", explosion, blurPool, kRocket));
-		ObjectPool backgroundRocketPool = Pool(pools, "BackgroundRocketPool", MakeRocket("BackgroundRocket", explosion, null, kBackground));
+		ObjectPool backgroundRocketPool = Pool(pools, "BackgroundRocketPool", MakeRocket("BackgroundRocket", explosion, null, kFarBackground));
 		GameObject bolt = Obj("LightningBolt", sPrefabs);
 		bolt.AddComponent<LineRenderer>();
 		Pool(pools, "LightningPool", bolt);
@@ -68,11 +69,11 @@ public static class MainScene
 		ObjectPool popupPool = Pool(pools, "PointPopupPool", MakePointPopup());
 
 		GameObject cameras = Obj("Cameras", null);
-		Camera main = MakeCamera("Main Camera", cameras, ~((1 << kSky) | (1 << kBackground)), 0f);
+		Camera main = MakeCamera("Main Camera", cameras, ~((1 << kSky) | (1 << kBackground) | (1 << kFarBackground)), 0f);
 		main.gameObject.tag = "MainCamera";
 		main.gameObject.AddComponent<CameraShaker>();
 		MakeCamera("Parallax2Camera", cameras, 1 << kBackground, 0.5f);
-		MakeCamera("Parallax3Camera", cameras, (1 << kSky) | (1 << kBackground), 0.25f);
+		MakeCamera("Parallax3Camera", cameras, (1 << kSky) | (1 << kFarBackground), 0.25f);
 
 		GameObject scene = Obj("Scene", null);
 		LevelDirector director = scene.AddComponent<LevelDirector>();
@@ -444,13 +445,14 @@ public static class MainScene
 	{
 		GameObject background = Obj("Background", null);
 
-		GameObject sky = Obj("Sky", background, 0f, 4700f);
+		// Parallax3Camera sees y -227..227 at the start and 2123..2577 at the loop: city strips from -300, space from 2100
+		GameObject sky = Obj("Sky", background, 0f, 1200f);
 		SkyBuilder builder = sky.AddComponent<SkyBuilder>();
-		builder.boxCollider = Box(sky, 330f, 11000f);
+		builder.boxCollider = Box(sky, 330f, 3000f);
 		builder.boxCollider.isTrigger = true;
-		builder.citySkySprite = Spr("sky_city", 330, 1500);
-		builder.normalSkySprite = Spr("sky_normal", 330, 1500);
-		builder.spaceSprite = Spr("sky_space", 330, 1500);
+		builder.citySkySprite = Spr("sky_city", 330, 400);
+		builder.normalSkySprite = Spr("sky_normal", 330, 400);
+		builder.spaceSprite = Spr("sky_space", 330, 400);
 		builder.normalMaterial = Mat("Sky");
 		builder.transitionMaterial = Mat("SkyTransition");
 
@@ -495,9 +497,12 @@ public static class MainScene
 		rascal.aiControlled = true;
 		rascal.avatarSprite.gameObject.AddComponent<RandomAvatarSprite>();
 		rascal.GetComponent<Rigidbody>().useGravity = false;
-		rascal.GetComponent<Rigidbody>().drag = 1f;
+		// each shot pushes it with the player's force: heavy and damped, it drifts about a unit a shot and stays in view
+		rascal.GetComponent<Rigidbody>().drag = 10f;
+		rascal.GetComponent<Rigidbody>().mass = 40f;
 		rascal.GetComponent<MotionBlur>().enabled = false;
 		SetLayer(background, kBackground);
+		SetLayer(rascal.gameObject, kFarBackground);
 		sky.layer = kSky;
 		foreach (GameObject peekaboo in sidePeekaboos) {
 			SetLayer(peekaboo, 0);
@@ -532,6 +537,7 @@ public static class MainScene
 		Img("CoinIcon", hud, -290f, 520f, "coin", 16, 16);
 		ui.coinLabelShadow = Label("CoinsShadow", hud, -178f, 518f);
 		ui.coinLabel = Label("Coins", hud, -180f, 520f);
+		ui.coinLabelShadow.text = ui.coinLabel.text = "0";
 		ui.scoreLabelShadow = Label("ScoreShadow", hud, 2f, 478f);
 		ui.scoreLabel = Label("Score", hud, 0f, 480f);
 		Btn("Pause", hud, 270f, 520f, ui.OnPausePressed);
@@ -717,7 +723,7 @@ public static class MainScene
 		completeDialog.achievementUnlockedSprite = Spr("achievement");
 		Btn("OK", missionComplete, 0f, -150f, missionDialog.OnOKPressed, "[OK]");
 
-		GameObject popup = UI("Popup", canvas, 0f, 480f, 520f, 80f);
+		GameObject popup = UI("Popup", canvas, 0f, 520f, 520f, 80f);
 		Img("Icon", popup, -220f, 0f, "reward_coins");
 		Label("Text", popup, 30f, 0f, null, 440f);
 		popup.SetActive(false);

@@ -126,6 +126,27 @@ public static class Host {
 		return false;
 	}
 
+	static bool FadedOut(GameObject go) {
+		for (Transform t = go.mTransform; t != null; t = t.mParent) {
+			CanvasGroup g = t.gameObject.GetComponent<CanvasGroup>();
+			if (g != null && g.enabled && g.alpha <= 0f) return true;
+		}
+		return false;
+	}
+
+	static bool OffScreen(GameObject go) {
+		RectTransform rt = go.mTransform as RectTransform;
+		if (rt == null) return false;
+		var c = new Vector3[4];
+		rt.GetWorldCorners(c);
+		float minX = c[0].x, maxX = c[0].x, minY = c[0].y, maxY = c[0].y;
+		foreach (Vector3 p in c) {
+			minX = Mathf.Min(minX, p.x); maxX = Mathf.Max(maxX, p.x);
+			minY = Mathf.Min(minY, p.y); maxY = Mathf.Max(maxY, p.y);
+		}
+		return maxX <= 0f || minX >= Screen.width || maxY <= 0f || minY >= Screen.height;
+	}
+
 	public static string DescribeScreen() {
 		List<GameObject> all = new List<GameObject>(InHierarchyOrder());
 		var menus = new List<string>();
@@ -135,14 +156,14 @@ public static class Host {
 			bool root = true;
 			for (Transform t = go.mTransform.mParent; t != null && root; t = t.mParent) root = t.gameObject.GetComponent<Canvas>() == null;
 			if (!root) continue;
-			foreach (Transform ch in go.mTransform.mChildren) if (ch.gameObject.mActiveSelf) menus.Add(ch.name);
+			foreach (Transform ch in go.mTransform.mChildren) if (ch.gameObject.mActiveSelf && !OffScreen(ch.gameObject)) menus.Add(ch.name);
 		}
 		var sb = new StringBuilder();
 		sb.Append("menus: ").Append(string.Join(", ", menus)).Append('\n');
 		foreach (GameObject go in all) {
 			if (!go.mActiveInHierarchy) continue;
 			Text text = go.GetComponent<Text>();
-			if (text == null || !text.enabled || string.IsNullOrEmpty(text.text) || UnderDisabledCanvas(go)) continue;
+			if (text == null || !text.enabled || string.IsNullOrEmpty(text.text) || UnderDisabledCanvas(go) || FadedOut(go) || OffScreen(go)) continue;
 			sb.Append("text ").Append(go.mName).Append(": \"").Append(text.text.Replace("\r", "").Replace("\n", "\\n")).Append("\"\n");
 		}
 		foreach (GameObject go in all) {
