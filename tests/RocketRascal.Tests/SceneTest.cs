@@ -42,7 +42,6 @@ public abstract class SceneTest : IDisposable
 		Host.prefsPath = Path.Combine(mDir, "PlayerPrefs.txt");
 		Host.onLog = null;
 		UnityPurchasing.approvePurchases = false;
-		DailyMission.testMode = false;
 		// the local player logged out
 		Social.failLogin = true;
 		Social.localUser.Authenticate(null);
@@ -76,7 +75,6 @@ public abstract class SceneTest : IDisposable
 	public void Dispose()
 	{
 		UnityPurchasing.approvePurchases = false;
-		DailyMission.testMode = false;
 		Social.failLogin = false;
 		Directory.Delete(mDir, true);
 	}
