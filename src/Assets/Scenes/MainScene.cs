@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Text.Json;
 using UnityEngine;
 using UnityEngine.Events;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 public static class MainScene
@@ -377,6 +378,7 @@ public static class MainScene
 		GameObject go = Obj(name, parent);
 		go.transform.position = new Vector3(0f, 0f, -10f);
 		Camera camera = go.AddComponent<Camera>();
+		camera.orthographic = true;
 		camera.orthographicSize = kBaseOrthographicSize;
 		camera.cullingMask = mask;
 		if (parallax > 0f) {
@@ -515,6 +517,8 @@ public static class MainScene
 	{
 		GameObject canvas = UI("GameplayUI", null, 320f, 568f, 640f, 1136f);
 		canvas.AddComponent<Canvas>();
+		canvas.AddComponent<GraphicRaycaster>();
+		Obj("EventSystem", null).AddComponent<EventSystem>();
 		GameplayUI ui = canvas.AddComponent<GameplayUI>();
 		ui.pointPopupPool = popupPool;
 

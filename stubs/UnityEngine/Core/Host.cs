@@ -61,7 +61,7 @@ public static class Host {
 		foreach (GameObject go in InHierarchyOrder()) {
 			if (go.mName != name || !go.mActiveInHierarchy) continue;
 			Button b = go.GetComponent<Button>();
-			if (b != null && b.isActiveAndEnabled && b.interactable) { button = b; break; }
+			if (b != null && b.isActiveAndEnabled && b.interactable && Reachable(go)) { button = b; break; }
 		}
 		if (button == null) return false;
 		try {
@@ -78,7 +78,7 @@ public static class Host {
 		foreach (GameObject go in InHierarchyOrder()) {
 			if (go.mName != name || !go.mActiveInHierarchy) continue;
 			ScrollRect s = go.GetComponent<ScrollRect>();
-			if (s != null && s.isActiveAndEnabled) { target = go; break; }
+			if (s != null && s.isActiveAndEnabled && Reachable(go)) { target = go; break; }
 		}
 		if (target == null) return false;
 		const int steps = 5;
@@ -99,6 +99,15 @@ public static class Host {
 		foreach (IEndDragHandler h in target.mComponents.ToArray().OfType<IEndDragHandler>()) Safe(() => h.OnEndDrag(data));
 		PlayerLoop.Frame();
 		return true;
+	}
+
+	// as in Unity, a pointer reaches the UI only through the event system and the raycaster of the canvas it is on
+	static bool Reachable(GameObject go) {
+		Transform t = go.mTransform;
+		while (t != null && t.gameObject.GetComponent<Canvas>() == null) t = t.mParent;
+		if (t == null || EventSystem.current == null) return false;
+		GraphicRaycaster raycaster = t.gameObject.GetComponent<GraphicRaycaster>();
+		return raycaster != null && raycaster.isActiveAndEnabled;
 	}
 
 	static void Safe(Action a) {

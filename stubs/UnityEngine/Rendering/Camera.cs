@@ -1,12 +1,13 @@
-// Stand-in for UnityEngine.Camera: an orthographic view over the 640 x 1136 screen; converts world, screen and viewport points.
+// Stand-in for UnityEngine.Camera: a view over the 640 x 1136 screen, perspective unless made orthographic; converts world, screen and viewport points.
 using System;
 using System.Collections.Generic;
 
 namespace UnityEngine {
 
 public sealed class Camera : Behaviour {
-	public bool orthographic = true;
+	public bool orthographic;
 	public float orthographicSize = 5f;
+	public float fieldOfView = 60f;
 	public int cullingMask = -1;
 
 	internal static List<Camera> all = new List<Camera>();
@@ -14,6 +15,9 @@ public sealed class Camera : Behaviour {
 	public Camera() { all.Add(this); }
 
 	public float aspect { get { return (float)Screen.width / Screen.height; } }
+
+	// half the view's height at a depth in front of the camera
+	float HalfHeight(float depth) { return orthographic ? orthographicSize : depth * (float)Math.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad); }
 
 	public static Camera main {
 		get {
@@ -29,13 +33,13 @@ public sealed class Camera : Behaviour {
 
 	public Vector3 WorldToViewportPoint(Vector3 p) {
 		Vector3 c = transform.position;
-		float h = orthographicSize, w = h * aspect;
+		float h = HalfHeight(p.z - c.z), w = h * aspect;
 		return new Vector3((p.x - c.x) / (2f * w) + 0.5f, (p.y - c.y) / (2f * h) + 0.5f, p.z - c.z);
 	}
 
 	public Vector3 ViewportToWorldPoint(Vector3 v) {
 		Vector3 c = transform.position;
-		float h = orthographicSize, w = h * aspect;
+		float h = HalfHeight(v.z), w = h * aspect;
 		return new Vector3(c.x + (v.x - 0.5f) * 2f * w, c.y + (v.y - 0.5f) * 2f * h, c.z + v.z);
 	}
 
@@ -51,7 +55,7 @@ public sealed class Camera : Behaviour {
 	internal bool Sees(Bounds b, int layer) {
 		if ((cullingMask & (1 << (layer & 31))) == 0) return false;
 		Vector3 c = transform.position;
-		float h = orthographicSize, w = h * aspect;
+		float h = HalfHeight(b.center.z - c.z), w = h * aspect;
 		Vector3 mn = b.min, mx = b.max;
 		return mx.x >= c.x - w && mn.x <= c.x + w && mx.y >= c.y - h && mn.y <= c.y + h;
 	}

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Canvas, CanvasGroup, CanvasRenderer, UI.RectMask2D and UI.LayoutRebuilder: values only, no drawing or layout.
+// Stand-in for UnityEngine.Canvas, CanvasGroup, CanvasRenderer, UI.GraphicRaycaster, UI.RectMask2D and UI.LayoutRebuilder: values only, no drawing or layout.
 using System;
 
 namespace UnityEngine {
@@ -41,6 +41,10 @@ public sealed class CanvasRenderer : Component {
 }
 
 namespace UnityEngine.UI {
+
+// a canvas's pointer events reach its buttons and scroll views only through it (see Host.Press and Host.Drag)
+public class GraphicRaycaster : Behaviour {
+}
 
 public class RectMask2D : MonoBehaviour {
 	public RectTransform rectTransform { get { return transform as RectTransform; } }
