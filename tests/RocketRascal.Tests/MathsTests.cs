@@ -54,6 +54,19 @@ public class MathsTests
 	}
 
 	[Fact]
+	public void CurveMeshRebuildsItsTrianglesForAShorterCurve()
+	{
+		CurveMeshGenerator generator = new GameObject("Worm").AddComponent<CurveMeshGenerator>();
+		var points = new List<Vector3> { new Vector3(0, 0), new Vector3(0, 30), new Vector3(5, 60), new Vector3(0, 90) };
+		generator.UpdateMesh(points, 4);
+		points.RemoveAt(3);
+		generator.UpdateMesh(points, 4);
+		Mesh mesh = generator.GetComponent<MeshFilter>().mesh;
+		Assert.Equal((2 * 3 + 1) * 2, mesh.vertices.Length);
+		Assert.Equal(mesh.vertices.Length - 1, System.Linq.Enumerable.Max(mesh.triangles));
+	}
+
+	[Fact]
 	public void ExtrusionOffsetsEachPointByTheAmountAlongItsNormal()
 	{
 		var line = new List<Vector3> { new Vector3(0, 0), new Vector3(10, 0), new Vector3(20, 0) };

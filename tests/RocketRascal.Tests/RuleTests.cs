@@ -294,6 +294,26 @@ public class RuleTests : SceneTest
 			}
 		}
 		Assert.NotNull(worm);
+		// on a frame the worm updates its body, each collider is as long as the segment it covers
+		var points = (List<Vector3>)typeof(Sandworm).GetField("mControlPoints", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(worm);
+		bool fitted = false;
+		for (int i = 0; i < 4 && !fitted; i++)
+		{
+			Host.Frames(1);
+			int segment = 0;
+			fitted = true;
+			for (int c = 0; c < worm.transform.childCount; c++)
+			{
+				CapsuleCollider body = worm.transform.GetChild(c).name == "Body" ? worm.transform.GetChild(c).GetComponent<CapsuleCollider>() : null;
+				if (body != null)
+				{
+					fitted &= Mathf.Abs(body.height - (points[segment + 1] - points[segment]).magnitude) < 0.01f;
+					segment++;
+				}
+			}
+			fitted &= segment == points.Count - 1;
+		}
+		Assert.True(fitted);
 		Vector3 head = Camera.main.WorldToScreenPoint(worm.head.position);
 		Host.Tap(head.x, head.y);
 		for (int i = 0; i < 60 && !Logged("Audio: play SandwormHit"); i++)

@@ -438,7 +438,6 @@ public class Sandworm : MonoBehaviour
                 clone.SetActive(true);
                 
                 collider = clone.GetComponent<CapsuleCollider>();
-                collider.height = towards.magnitude;
                 
                 mColliders.Add(collider);
             }
@@ -446,6 +445,7 @@ public class Sandworm : MonoBehaviour
             if (collider == null)
                 continue;
                 
+            collider.height = towards.magnitude;
             // position the collider correctly
             collider.transform.localPosition = (a + b) / 2.0f;
             

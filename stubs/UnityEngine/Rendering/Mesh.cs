@@ -9,11 +9,27 @@ public sealed class Mesh : Object {
 	int[] m_Triangles = new int[0];
 
 	public Bounds bounds;
-	public Vector3[] vertices { get { return m_Vertices; } set { m_Vertices = value ?? new Vector3[0]; } }
+	public Vector3[] vertices {
+		get { return m_Vertices; }
+		set {
+			value = value ?? new Vector3[0];
+			// as Unity: an array too small for the triangles is refused
+			foreach (int index in m_Triangles) {
+				if (index >= value.Length) { Debug.LogError("Mesh.vertices is too small. The supplied vertex array has less vertices than are referenced by the triangles array."); return; }
+			}
+			m_Vertices = value;
+		}
+	}
 	public Vector2[] uv { get { return m_UV; } set { m_UV = value ?? new Vector2[0]; } }
 	public int[] triangles { get { return m_Triangles; } set { m_Triangles = value ?? new int[0]; } }
 
 	public void MarkDynamic() { }
+
+	public void Clear() {
+		m_Vertices = new Vector3[0];
+		m_UV = new Vector2[0];
+		m_Triangles = new int[0];
+	}
 
 	public void RecalculateBounds() {
 		if (m_Vertices.Length == 0) { bounds = new Bounds(Vector3.zero, Vector3.zero); return; }

@@ -42,6 +42,7 @@ public class CurveMeshGenerator : MonoBehaviour {
         bool generateNewTriangles = false;
         if (mVertices == null || mVertices.Length != curve.Count * 2) {
             generateNewTriangles = true;
+            mesh.Clear();
             mVertices = new Vector3[curve.Count * 2];
             mUVs = new Vector2[curve.Count * 2];
         }
