@@ -778,6 +778,11 @@ public class JobTests : SceneTest
 	public void Job24_CheatKeysClearTheSaveTestModeAddCoinsRedrawMissionsAndTakeScreenshots()
 	{
 		DailyMissionRegistry registry = DailyMissionRegistry.instance;
+		// a release build has no cheat keys
+		Debug.isDebugBuild = false;
+		Host.Key("M");
+		Assert.Equal(200, GameData.instance.coins);
+		Debug.isDebugBuild = true;
 		Assert.True(Host.Key("M"));
 		Assert.Equal(1200, GameData.instance.coins);
 		Host.Key("T");
@@ -789,6 +794,10 @@ public class JobTests : SceneTest
 		Assert.Equal(3, registry.NumActiveMissions);
 
 		Host.Press("Missions");
+		Debug.isDebugBuild = false;
+		Host.Key("Q");
+		Assert.Equal(3, registry.NumActiveMissions);
+		Debug.isDebugBuild = true;
 		Host.Key("Q");
 		Assert.Equal(0, registry.NumActiveMissions);
 		Assert.Equal(300, GameData.instance.coins);
@@ -804,6 +813,6 @@ public class JobTests : SceneTest
 		Host.Press("Close");
 		Play();
 		Host.Key("S");
-		Assert.True(Logged("CaptureScreenshot: ~/Desktop/screenshot0.png"));
+		Assert.True(Logged("CaptureScreenshot: " + System.Environment.GetEnvironmentVariable("HOME") + "/Desktop/screenshot0.png"));
 	}
 }

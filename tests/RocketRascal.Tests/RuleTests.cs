@@ -132,6 +132,7 @@ public class RuleTests : SceneTest
 		Assert.Equal(1, GameData.instance.coinMultiplier);
 		Assert.Equal(3, Registry.NumActiveMissions);
 		Assert.Equal(DateTime.Now.Date, Registry.missionGenerationTime.Date);
+		Assert.Equal(DateTime.Now.Date, DataHelper.StringToDate(PlayerPrefs.GetString("missionGenerationTime")).Date);
 
 		GameData.instance.Save();
 		Registry.Save();

@@ -42,6 +42,8 @@ public abstract class SceneTest : IDisposable
 		Host.prefsPath = Path.Combine(mDir, "PlayerPrefs.txt");
 		Host.onLog = null;
 		UnityPurchasing.approvePurchases = false;
+		// the editor build, with its cheat keys
+		Debug.isDebugBuild = true;
 		// the local player logged out
 		Social.failLogin = true;
 		Social.localUser.Authenticate(null);

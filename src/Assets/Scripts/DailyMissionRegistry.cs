@@ -141,11 +141,11 @@ public class DailyMissionRegistry : MonoBehaviour
     public void RegenerateMissions()
     {
 		mActiveMissions.Clear ();
+        missionGenerationTime = DateTime.Now;
         
 		UnlockNewMission();
 		UnlockNewMission();
 		UnlockNewMission();
-        missionGenerationTime = DateTime.Now;
 		HookupEventsForDailyMissions();
     }
 
@@ -391,12 +391,12 @@ public class DailyMissionRegistry : MonoBehaviour
     
     private void Update()
     {
-        UpdateCheats();
+        if (Debug.isDebugBuild) UpdateCheats();
 
-        if (missionGenerationTime == DateTime.MinValue || ( missionGenerationTime.Day != System.DateTime.Now.Day || missionGenerationTime.Month != System.DateTime.Now.Month ))
+        if (missionGenerationTime == DateTime.MinValue || ( missionGenerationTime.Day != System.DateTime.Now.Day || missionGenerationTime.Month != System.DateTime.Now.Month || missionGenerationTime.Year != System.DateTime.Now.Year ))
         {
-            FillEmptyMissions();
             missionGenerationTime = System.DateTime.Now;
+            FillEmptyMissions();
         }
     }
     

@@ -140,7 +140,7 @@ public class LevelDirector : MonoBehaviour
 	private void UpdateCheats()
 	{
 		if (Input.GetKeyDown(KeyCode.S)) {
-			Application.CaptureScreenshot("~/Desktop/screenshot" + mScreenshotIndex + ".png");
+			Application.CaptureScreenshot(System.Environment.GetEnvironmentVariable("HOME") + "/Desktop/screenshot" + mScreenshotIndex + ".png");
 			mScreenshotIndex++;
 		}
 	}
@@ -165,7 +165,7 @@ public class LevelDirector : MonoBehaviour
 
 	private void Update()
 	{
-		UpdateCheats();
+		if (Debug.isDebugBuild) UpdateCheats();
         UpdateSnakeAlert();
 
 		bool show = isGameActive;

@@ -79,7 +79,7 @@ public class MenuDailies : MonoBehaviour {
   }
 
   void Update() {
-    UpdateCheats();
+    if (Debug.isDebugBuild) UpdateCheats();
 
     DailyMissionRegistry.instance.ActiveMissions(mActiveMissions);
     DailyMission mission0 = mActiveMissions.Count > 0 ? mActiveMissions[0] : null;

@@ -150,7 +150,7 @@ public class MenuIntro : MonoBehaviour
 
 	private void Update()
 	{
-		UpdateCheats();
+		if ( Debug.isDebugBuild ) UpdateCheats();
 		UpdateIntroAnimation();
 		UpdateFadeOut();
 	}
