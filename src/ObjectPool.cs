@@ -41,7 +41,7 @@ public class ObjectPool : MonoBehaviour
 
 	public void Seed()
 	{
-		GameObject obj = SpawnFromPool(transform);
-		obj.SetActive(false);
+		GameObject obj = Instantiate(objectPrefab);
+		ReturnToPool(obj);
 	}
 }

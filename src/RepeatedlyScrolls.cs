@@ -63,7 +63,7 @@ public class RepeatedlyScrolls : MonoBehaviour
 			return;
 		}
 
-		float offset = spriteRenderer.sprite.bounds.extents.x/2.0f + 0.05f;
+		float offset = spriteRenderer.sprite.bounds.extents.x + 0.05f;
 
 		transform.position += Vector3.right * direction * speed * Time.deltaTime;
 

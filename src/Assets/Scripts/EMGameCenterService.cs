@@ -206,6 +206,7 @@ public class EMGameCenterService : MonoBehaviour
     public void ClearAchievements()
     {
         GameCenterPlatform.ResetAllAchievements(delegate(bool success) {});
+        mUnlockedAchievements.Clear();
     }
     
     public void ShowLeaderboards()

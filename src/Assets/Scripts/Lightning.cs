@@ -65,6 +65,7 @@ public class Lightning : MonoBehaviour
             LightningLine line = mLines[i];
             if (Time.unscaledTime > line.creationTime + line.lifetime) {
                 line.lineRenderer.gameObject.GetComponent<PoolableObject>().ReturnToPool();
+                mBolts.Remove(line.lineRenderer.gameObject);
             }
         }
 

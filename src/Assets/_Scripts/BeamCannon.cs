@@ -134,6 +134,7 @@ public class BeamCannon : MonoBehaviour {
             if (mExitTime > 1f)
             {
                 Destroy(gameObject);
+                enabled = false;
 
                 DailyMissionRegistry.instance.RegisterProgress("Pacifist");
             }

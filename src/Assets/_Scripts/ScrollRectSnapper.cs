@@ -82,7 +82,7 @@ public class ScrollRectSnapper : MonoBehaviour, IDragHandler, IEventSystemHandle
                 if (step < 0.01f)
                 {
                     mDragging = false;
-                    deltaTime = 1f;
+                    deltaTime = 1f / snapSpeed;
                 }
 
                 var sign = Mathf.Sign(mSnappingObject.transform.localPosition.x + mScrollRect.content.localPosition.x);

@@ -116,6 +116,7 @@ public class Chaser : MonoBehaviour {
 
             if (mExitTime > 1.0f) {
                 Destroy(gameObject);
+                enabled = false;
                 DailyMissionRegistry.instance.RegisterProgress("Pacifist");
             }
         }

@@ -24,7 +24,7 @@ public class MenuIntro : MonoBehaviour
 	private Vector3 mLogoStartPosition;
 	private bool mStarting = false;
 
-	private IntroAnimationState mIntroAnimationState = IntroAnimationState.FadeButtonsIn;
+	private IntroAnimationState mIntroAnimationState = IntroAnimationState.Finished;
 
 	//---------------------------------------------------------------------------------------------------------
 	

@@ -54,6 +54,7 @@ public class MenuOptions : MonoBehaviour
 	{
 		transform.FindChild( "ButtonMusic" ).GetComponent<Image>().color = new Color( 1,1,1, GameData.instance.musicEnabled ? 1 : 0.3f );
 		transform.FindChild( "ButtonSFX" ).GetComponent<Image>().color = new Color( 1,1,1, GameData.instance.sfxEnabled ? 1 : 0.3f );
+		transform.FindChild( "Notifications" ).GetComponent<Image>().color = new Color( 1,1,1, GameData.instance.notificationsEnabled ? 1 : 0.3f );
 	}
 
 	//---------------------------------------------------------------------------------------------------------
