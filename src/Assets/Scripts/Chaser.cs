@@ -128,8 +128,7 @@ public class Chaser : MonoBehaviour {
 
         Quaternion fromQuaternion = transform.rotation;
         Quaternion toQuaternion = Quaternion.Euler(0.0f, 0.0f, angle);
-        Quaternion result = Quaternion.RotateTowards(fromQuaternion, toQuaternion, 13.0f * Time.fixedDeltaTime * EnemyTime.multiplier);
-        transform.rotation = result;
+        transform.rotation = Quaternion.RotateTowards(fromQuaternion, toQuaternion, 13.0f * Time.fixedDeltaTime * EnemyTime.multiplier);
 
         if (earlyPrep && !Leaving() && !Firing()) {
             mFireTimer -= EnemyTime.fixedDeltaTime;

@@ -9,7 +9,7 @@ public class Coin : MonoBehaviour {
 
     void OnTriggerEnter(Collider collider) {
         if (collider.name == "Avatar") {
-            var collected = (GameObject) Instantiate(collectedPrefab);
+            var collected = Instantiate(collectedPrefab);
 
             collected.transform.parent = transform.parent;
             collected.transform.position = transform.position;

@@ -103,13 +103,11 @@ public class CurveMeshGenerator : MonoBehaviour {
     }
 
     public Vector3 BeginningCenter() {
-        Vector3 position = (mExtrudedCurveLeft[0] + mExtrudedCurveRight[0]) / 2.0f;
-        return position;
+        return (mExtrudedCurveLeft[0] + mExtrudedCurveRight[0]) / 2.0f;
     }
 
     public Vector3 EndCenter() {
-        Vector3 position = (mExtrudedCurveLeft[mExtrudedCurveLeft.Count-1] + mExtrudedCurveRight[mExtrudedCurveRight.Count-1]) / 2.0f;
-        return position;
+        return (mExtrudedCurveLeft[mExtrudedCurveLeft.Count-1] + mExtrudedCurveRight[mExtrudedCurveRight.Count-1]) / 2.0f;
     }
 
     public Vector3 EndHeading() {

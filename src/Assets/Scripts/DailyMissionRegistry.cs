@@ -285,7 +285,7 @@ public class DailyMissionRegistry : MonoBehaviour
 		}
 
 		for (int i = 0; i < missions.Length; i++) {
-			DailyMission mission = missions [i] as DailyMission;
+			DailyMission mission = missions [i];
 			
 			if (mission.HasSubscribers ()) {
 				mission.complete -= OnDailyMissionComplete; 

@@ -1,10 +1,8 @@
 using UnityEngine;
 using System.Collections.Generic;
-using System.Runtime.InteropServices;
 
 public class Lightning : MonoBehaviour
 {
-    [StructLayout(LayoutKind.Sequential, Size = 1)]
 	public struct LightningLine
     {
         public LineRenderer lineRenderer { get; set; }
@@ -22,13 +20,13 @@ public class Lightning : MonoBehaviour
 	private Transform mLightningContainer;
 	private float mSegmentLength = 10.0f;
 	private float mRefreshTimer = 0.05f;
-	private float kRefreshTime = 0.05f;
+	private float mRefreshInterval = 0.05f;
 	private float mVariance = 3.0f;
 
     private void Start()
     {
 		if (Game.instance.lowPerformance) {
-            kRefreshTime *= 5.0f;
+            mRefreshInterval *= 5.0f;
             mSegmentLength *= 2;
             mVariance *= 2;
 		}
@@ -53,7 +51,7 @@ public class Lightning : MonoBehaviour
     {
 		mRefreshTimer -= Time.deltaTime;
 		if (mRefreshTimer < 0.0f) {
-			mRefreshTimer = kRefreshTime;
+			mRefreshTimer = mRefreshInterval;
 			RefreshLightning();
 		}
 		KillOldLightning();
@@ -69,7 +67,7 @@ public class Lightning : MonoBehaviour
             }
         }
 
-        mLines.RemoveAll(i => Time.unscaledTime > i.creationTime + i.lifetime);
+        mLines.RemoveAll(line => Time.unscaledTime > line.creationTime + line.lifetime);
     }
 
     private void RefreshLightning()

@@ -75,7 +75,7 @@ public class MenuCustomize : MonoBehaviour {
     List<UnlockableData.UnlockableItem> unlockables = UnlockableData.instance.UnlockablesWithRarity(-1, type);
     for (int i = 0; i < unlockables.Count; i++) {
       UnlockableData.UnlockableItem item = unlockables[i];
-      GameObject cell = (GameObject)Instantiate(customizeSelectCellPrefab);
+      GameObject cell = Instantiate(customizeSelectCellPrefab);
 
       cell.GetComponent<Image>().sprite = item.sprite;
       cell.GetComponent<Image>().SetNativeSize();

@@ -183,7 +183,7 @@ public class MenuDailies : MonoBehaviour {
     Game.instance.SendAnalyticEvent("RerollViewed");
     if (GameData.instance.coins > GameData.kRerollCost) {
       string postRerollMessage = EMLocalizedText.Get("[REROLL]", new object[] { EMLocalizedText.FormatNumber(GameData.kRerollCost) });
-      SimpleDialog dialog = GameplayUI.instance.ShowDialog("MenuDialogYesNo", postRerollMessage, null).GetComponent<SimpleDialog>();
+      SimpleDialog dialog = GameplayUI.instance.ShowDialog("MenuDialogYesNo", postRerollMessage, null);
 
       dialog.buttonPressed += OnRerollButtonPressed;
     } else {

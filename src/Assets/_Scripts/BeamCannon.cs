@@ -162,7 +162,7 @@ public class BeamCannon : MonoBehaviour {
         beam.transform.localScale = new Vector3(Mathf.Sign(transform.localScale.x), 1f, 1f);
 
         float heightOffset = 10f;
-        if (variant2Container.gameObject.activeSelf)
+        if (variant2Container.activeSelf)
         {
             heightOffset = -9f;
         }

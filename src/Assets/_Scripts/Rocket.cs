@@ -76,7 +76,7 @@ public class Rocket : MonoBehaviour
 		
 		GameObject prefab = rocketComp.explosionPrefab;
 
-		GameObject explosion = (GameObject)GameObject.Instantiate(prefab);
+		GameObject explosion = GameObject.Instantiate(prefab);
 		explosion.transform.position = rocket.transform.position;
 
 		string rocketSpriteName = rocket.GetComponentInChildren<SpriteRenderer>().sprite.name;

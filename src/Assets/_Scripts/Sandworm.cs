@@ -431,7 +431,7 @@ public class Sandworm : MonoBehaviour
             else
             {
                 // add another collider to the end
-                GameObject clone = (GameObject) GameObject.Instantiate(capsuleColliderTemplate);
+                GameObject clone = GameObject.Instantiate(capsuleColliderTemplate);
                 
                 clone.transform.parent = transform;
                 clone.name = "Body";

@@ -106,7 +106,7 @@ public class ScrollRectSnapper : MonoBehaviour, IDragHandler, IEventSystemHandle
 
     GameObject FindSnapObject(float direction = 0f)
     {
-        var snapObject = (GameObject)null;
+        GameObject snapObject = null;
         var minDistance = float.MaxValue;
 
         for (int i = 0; i < mScrollRect.content.childCount; i++)

@@ -14,7 +14,7 @@ public class ShootingStar : MonoBehaviour
             // spawn in three star thingies
             for (int i = 0; i < 3; i++)
             {
-                GameObject clone = (GameObject)Instantiate(collectedPrefab);
+                GameObject clone = Instantiate(collectedPrefab);
                 clone.transform.parent = transform.parent.parent.parent;
                 clone.transform.position = transform.position - direction * i * 20.0f;
             }

@@ -43,7 +43,7 @@ public class ScrollRect : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDr
 		Vector3 pos = content.localPosition;
 		if (!mHasPrev) { mPrevPosition = pos; mHasPrev = true; }
 		if (mDragging) {
-			if (inertia && dt > 0f) velocity = Vector2.Lerp(velocity, (Vector2)((pos - mPrevPosition) / dt), dt * 10f);
+			if (inertia && dt > 0f) velocity = Vector2.Lerp(velocity, (pos - mPrevPosition) / dt, dt * 10f);
 		} else if (velocity != Vector2.zero) {
 			if (inertia) {
 				velocity *= Mathf.Pow(decelerationRate, dt);

@@ -276,7 +276,7 @@ public class MenuIntro : MonoBehaviour
 		Vector3 logoScreenPosition = Camera.main.ScreenToWorldPoint( mLogoStartPosition ) + Vector3.down * 75;
 		Vector3 dimension = new Vector3( 150, 50, 0 );
 
-		GameObject explosion = (GameObject)GameObject.Instantiate( explosionPrefab );
+		GameObject explosion = GameObject.Instantiate( explosionPrefab );
 		float x = Random.Range( logoScreenPosition.x - dimension.x, logoScreenPosition.x + dimension.x );
 		float y = Random.Range( logoScreenPosition.y - dimension.y, logoScreenPosition.y + dimension.y );
 		

@@ -326,7 +326,7 @@ public class GeometryHelper {
 
     static public Vector3 UnnormalizedNormal2D(Vector3 v1, Vector3 v2)
     {
-        Vector3 normal = (Vector3)v2 - (Vector3)v1;
+        Vector3 normal = v2 - v1;
 
         float temp = normal.x;
         normal.x = -normal.y;
@@ -337,7 +337,7 @@ public class GeometryHelper {
 
     static public Vector3 Normal2D(Vector3 v1, Vector3 v2)
     {
-        Vector3 normal = (Vector3)v2 - (Vector3)v1;
+        Vector3 normal = v2 - v1;
 
         normal.Normalize();
 
