@@ -19,12 +19,12 @@ public class MissionCompleteDialog : MonoBehaviour
 			rewardIcon.sprite = achievementUnlockedSprite;
 			rewardText.text = string.Empty;
 		}
-		else if (mission.reward == 0)
+		else if (mission.reward == DailyMission.kRewardCoins)
 		{
 			rewardIcon.sprite = rewardCoinsSprite;
 			rewardText.text = EMLocalizedText.Get("[REWARD]") + ":" + EMLocalizedText.Get("[GAINED_COINS]", 100);
 		}
-		else if (mission.reward == 1)
+		else if (mission.reward == DailyMission.kRewardCoinMultiplier)
 		{
 			rewardIcon.sprite = rewardCoinMultiplierSprite;
 			rewardText.text = EMLocalizedText.Get("[REWARD]") + ":" + EMLocalizedText.Get("[REWARD_CM]");

@@ -162,17 +162,17 @@ public class DailyMissionRegistry : MonoBehaviour
         GameData.instance.newDailies = true;
         
         // look through all active missions and find out which rewards are currently taken, then give out whichever isn't taken
-        int rewardTypeToGive = 0;
-        if (!RewardTypeExists(0))
+        int rewardTypeToGive = DailyMission.kRewardCoins;
+        if (!RewardTypeExists(DailyMission.kRewardCoins))
         {
-            rewardTypeToGive = 0; // coins
+            rewardTypeToGive = DailyMission.kRewardCoins;
         }
-        else if (!RewardTypeExists(2))
+        else if (!RewardTypeExists(DailyMission.kRewardScoreMultiplier))
         {
-            rewardTypeToGive = 2;  // score
+            rewardTypeToGive = DailyMission.kRewardScoreMultiplier;
         }
         else {
-            rewardTypeToGive = 1;  // coin mult
+            rewardTypeToGive = DailyMission.kRewardCoinMultiplier;
         }
         
         // try find one that is not already unlocked
@@ -349,9 +349,9 @@ public class DailyMissionRegistry : MonoBehaviour
 		Sprite sprite = null;
 		if (mission.IsAchievement ()) {
 			sprite = achievementSprite;
-		} else if (mission.reward == 0) {
+		} else if (mission.reward == DailyMission.kRewardCoins) {
 			sprite = coinRewardSprite;
-		} else if (mission.reward == 1) {
+		} else if (mission.reward == DailyMission.kRewardCoinMultiplier) {
 			sprite = coinMultiplierSprite;
 		} else {
 			sprite = scoreMultiplierSprite;
@@ -366,11 +366,11 @@ public class DailyMissionRegistry : MonoBehaviour
 			return;
 		}
 
-        if (mission.reward == 0) {
+        if (mission.reward == DailyMission.kRewardCoins) {
             GameData.instance.coins += 100;
-        } else if (mission.reward == 1) {
+        } else if (mission.reward == DailyMission.kRewardCoinMultiplier) {
             GameData.instance.coinMultiplier += 1;
-        } else if (mission.reward == 2){
+        } else if (mission.reward == DailyMission.kRewardScoreMultiplier){
             GameData.instance.scoreMultiplier += 1;
         }
     }

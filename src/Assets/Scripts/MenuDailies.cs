@@ -110,10 +110,10 @@ public class MenuDailies : MonoBehaviour {
       rewardIcon.gameObject.SetActive(false);
     } else {
       missionText.text = mission.FullDescription();
-      if (mission.reward == 0) {
+      if (mission.reward == DailyMission.kRewardCoins) {
         rewardIcon.sprite = rewardIconCoins;
         rewardIcon.SetNativeSize();
-      } else if (mission.reward == 1) {
+      } else if (mission.reward == DailyMission.kRewardCoinMultiplier) {
         rewardIcon.sprite = rewardIconCoinMultiplier;
         rewardIcon.SetNativeSize();
       } else {
