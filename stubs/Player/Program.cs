@@ -22,11 +22,11 @@ public static class Program
 			if (line.Length == 0 || line.StartsWith("#")) {
 				continue;
 			}
-			string[] w = line.Split((char[]) null, StringSplitOptions.RemoveEmptyEntries);
-			if (w[0] == "quit") {
+			string[] words = line.Split((char[]) null, StringSplitOptions.RemoveEmptyEntries);
+			if (words[0] == "quit") {
 				break;
 			}
-			if (!Run(w)) {
+			if (!Run(words)) {
 				Console.WriteLine("? " + line + "  (commands: frames N, tap X Y, press NAME, drag NAME DX, key NAME, seed N, screen, quit)");
 			}
 		}
@@ -34,30 +34,30 @@ public static class Program
 		return 0;
 	}
 
-	static bool Run(string[] w)
+	static bool Run(string[] words)
 	{
 		float x, y;
 		int n;
-		if (w[0] == "screen" && w.Length == 1) {
+		if (words[0] == "screen" && words.Length == 1) {
 			Console.WriteLine(Host.DescribeScreen());
 		}
-		else if (w[0] == "frames" && w.Length == 2 && int.TryParse(w[1], out n)) {
+		else if (words[0] == "frames" && words.Length == 2 && int.TryParse(words[1], out n)) {
 			Host.Frames(n);
 		}
-		else if (w[0] == "seed" && w.Length == 2 && int.TryParse(w[1], out n)) {
+		else if (words[0] == "seed" && words.Length == 2 && int.TryParse(words[1], out n)) {
 			Host.Seed(n);
 		}
-		else if (w[0] == "tap" && w.Length == 3 && Number(w[1], out x) && Number(w[2], out y)) {
+		else if (words[0] == "tap" && words.Length == 3 && Number(words[1], out x) && Number(words[2], out y)) {
 			Host.Tap(x, y);
 		}
-		else if (w[0] == "press" && w.Length == 2) {
-			if (!Host.Press(w[1])) Console.WriteLine("no active button: " + w[1]);
+		else if (words[0] == "press" && words.Length == 2) {
+			if (!Host.Press(words[1])) Console.WriteLine("no active button: " + words[1]);
 		}
-		else if (w[0] == "drag" && w.Length == 3 && Number(w[2], out x)) {
-			if (!Host.Drag(w[1], x)) Console.WriteLine("no active scroll view: " + w[1]);
+		else if (words[0] == "drag" && words.Length == 3 && Number(words[2], out x)) {
+			if (!Host.Drag(words[1], x)) Console.WriteLine("no active scroll view: " + words[1]);
 		}
-		else if (w[0] == "key" && w.Length == 2) {
-			if (!Host.Key(w[1])) Console.WriteLine("no such key: " + w[1]);
+		else if (words[0] == "key" && words.Length == 2) {
+			if (!Host.Key(words[1])) Console.WriteLine("no such key: " + words[1]);
 		}
 		else {
 			return false;
