@@ -64,19 +64,19 @@ public class MenuUnlock : MonoBehaviour
 
 	//call from event system after opening this menu from another menu
 	//very convenient
-	public void ImmediateUnlock(int immediateUnlock, UnlockableData.UnlockableItemType type)
+	public void ImmediateUnlock(int packLevel, UnlockableData.UnlockableItemType type)
 	{
 		mRestriction = type;
 
-		if (immediateUnlock == 1)
+		if (packLevel == 1)
 		{
 			OnCommonPressed();
 		}
-		else if (immediateUnlock == 2)
+		else if (packLevel == 2)
 		{
 			OnUncommonPressed();
 		}
-		else if (immediateUnlock == 3)
+		else if (packLevel == 3)
 		{
 			OnRarePressed();
 		}
@@ -87,7 +87,7 @@ public class MenuUnlock : MonoBehaviour
 	public void OnCommonPressed()
 	{
 		Game.instance.PlayButtonSFX();
-		UnlockCharacter(0);
+		UnlockRandomItem(0);
 
 		unlockGem.sprite = commonGemSprite;
 		unlockGem.SetNativeSize();
@@ -104,7 +104,7 @@ public class MenuUnlock : MonoBehaviour
 	public void OnUncommonPressed()
 	{
 		Game.instance.PlayButtonSFX();
-		UnlockCharacter(1);
+		UnlockRandomItem(1);
 
 		unlockGem.sprite = uncommonGemSprite;
 		unlockGem.SetNativeSize();
@@ -121,7 +121,7 @@ public class MenuUnlock : MonoBehaviour
 	public void OnRarePressed()
 	{
 		Game.instance.PlayButtonSFX();
-		UnlockCharacter(2);
+		UnlockRandomItem(2);
 
 		unlockGem.sprite = rareGemSprite;
 		unlockGem.SetNativeSize();
@@ -151,7 +151,7 @@ public class MenuUnlock : MonoBehaviour
 		GameplayUI.instance.OpenPreviousMenu();
 	}
 
-	void UnlockCharacter(int rarity)
+	void UnlockRandomItem(int rarity)
 	{
 		List<UnlockableData.UnlockableItem> unlockables = UnlockableData.instance.UnlockablesWithRarity
 		(
@@ -222,19 +222,19 @@ public class MenuUnlock : MonoBehaviour
 		unlockCharacterBG.gameObject.SetActive(true);
 		Vector3 originalScale = unlockCharacterBG.transform.localScale;
 
-		GoTweenChain chain = new GoTweenChain();
-		chain.autoRemoveOnComplete = true;
-		chain.append(unlockCharacterBG.transform.scaleTo(0.15f, 0.0035f));
-		chain.append(unlockCharacterBG.transform.scaleTo(0.15f, 0.0015f));
-		chain.append(unlockCharacterBG.transform.scaleTo(0.15f, 0.003f));
-		chain.append(unlockCharacterBG.transform.scaleTo(0.35f, originalScale.x));
-		chain.play();
+		GoTweenChain backgroundChain = new GoTweenChain();
+		backgroundChain.autoRemoveOnComplete = true;
+		backgroundChain.append(unlockCharacterBG.transform.scaleTo(0.15f, 0.0035f));
+		backgroundChain.append(unlockCharacterBG.transform.scaleTo(0.15f, 0.0015f));
+		backgroundChain.append(unlockCharacterBG.transform.scaleTo(0.15f, 0.003f));
+		backgroundChain.append(unlockCharacterBG.transform.scaleTo(0.35f, originalScale.x));
+		backgroundChain.play();
 
-		GoTweenChain chain2 = new GoTweenChain();
-		chain2.autoRemoveOnComplete = true;
-		chain2.append(unlockCharacter.transform.localRotationTo(0.25f, new Vector3(0, 0, 360), true));
-		chain2.append(unlockCharacter.transform.localRotationTo(0.25f, new Vector3(0, 0, 360), true));
-		chain2.play();
+		GoTweenChain spinChain = new GoTweenChain();
+		spinChain.autoRemoveOnComplete = true;
+		spinChain.append(unlockCharacter.transform.localRotationTo(0.25f, new Vector3(0, 0, 360), true));
+		spinChain.append(unlockCharacter.transform.localRotationTo(0.25f, new Vector3(0, 0, 360), true));
+		spinChain.play();
 	}
 
 	void OnUnlockSequenceComplete(AbstractGoTween tween)

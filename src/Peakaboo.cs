@@ -61,9 +61,9 @@ public class Peakaboo : MonoBehaviour
 		}
 
 		Vector3 avatarPos = Camera.main.WorldToScreenPoint(mAvatar.transform.position);
-		Vector3 mPos = mCamera.WorldToScreenPoint(transform.position);
+		Vector3 pos = mCamera.WorldToScreenPoint(transform.position);
 
-		if (avatarPos.y - mPos.y > mVariance)
+		if (avatarPos.y - pos.y > mVariance)
 		{
 			mHasPeaked = true;
 			GoTweenChain chain = new GoTweenChain();

@@ -101,10 +101,10 @@ public class Chaser : MonoBehaviour {
         }
         else {
             if (Mathf.Approximately(mExitPosition.magnitude, 0.0f)) {
-                Vector3 delta2 = transform.position - mAvatar.transform.position;
-                delta2.y = 0.0f;
-                delta2.Normalize();
-                mExitPosition = transform.position + delta2 * 300.0f;
+                Vector3 awayFromAvatar = transform.position - mAvatar.transform.position;
+                awayFromAvatar.y = 0.0f;
+                awayFromAvatar.Normalize();
+                mExitPosition = transform.position + awayFromAvatar * 300.0f;
             }
 
             Vector3 travel = mExitPosition - transform.position;

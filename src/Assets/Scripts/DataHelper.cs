@@ -40,8 +40,8 @@ public class DataHelper
             return new List<string>();
         }
 
-        string[] intArray = Array.ConvertAll(str.Split(','), x => x);
-        return new List<string>(intArray);
+        string[] strings = str.Split(',');
+        return new List<string>(strings);
     }
 
     public static string DateToString(DateTime date)

@@ -261,11 +261,11 @@ public class GameplayUI : MonoBehaviour {
 
 	public SimpleDialog ShowDialog(string name, string text, string url = null)
 	{
-		GameObject obj = ShowMenu(name);
+		GameObject menu = ShowMenu(name);
 
-		obj.GetComponent<SimpleDialog>().SetInformation(text, url);
+		menu.GetComponent<SimpleDialog>().SetInformation(text, url);
 
-		return obj.GetComponent<SimpleDialog>();
+		return menu.GetComponent<SimpleDialog>();
 	}
 		
 	public void HideAllMenus()
@@ -402,8 +402,8 @@ public class GameplayUI : MonoBehaviour {
 	public void CreateInspirationMessage(Vector3 screenPosition)
 	{
 		int rand = Random.Range(1, 7);
-		string text = "[INSPIRE_" + rand + "]";
-		string localized = EMLocalizedText.Get(text);
+		string key = "[INSPIRE_" + rand + "]";
+		string localized = EMLocalizedText.Get(key);
 		
 		GameObject pointPopup = pointPopupPool.SpawnFromPool(null);
 		PointPopup popup = pointPopup.GetComponent<PointPopup>();

@@ -147,8 +147,8 @@ public class LevelDirector : MonoBehaviour
 
     private void UpdateSnakeAlert()
     {
-		bool imminent = mSnakeChargeTimer > 1.0f && mSnakesCharging && mSnakeChargePositionInSequence < 3;
-        snakeAlert.gameObject.SetActive(imminent);
+		bool showAlert = mSnakeChargeTimer > 1.0f && mSnakesCharging && mSnakeChargePositionInSequence < 3;
+        snakeAlert.gameObject.SetActive(showAlert);
 
         bool critical = mSnakeChargeTimer > 2.0f;
         snakeAlert.imminent = critical;
@@ -251,7 +251,7 @@ public class LevelDirector : MonoBehaviour
                 return false;
             }
 			if (hazard.isEnergyBall) {
-				if (avatar.transform.position.y + 50f < enemyTransform.transform.position.y) {
+				if (avatar.transform.position.y + 50f < enemyTransform.position.y) {
                     return false;
                 }
             }
@@ -337,15 +337,15 @@ public class LevelDirector : MonoBehaviour
 		}
 
 		for (int i = 0; i < 3; ++i) {
-			Transform transform = wormContainer.transform.GetChild(i);
-			if (transform.GetComponent<Sandworm>().Charging()) {
+			Transform wormTransform = wormContainer.transform.GetChild(i);
+			if (wormTransform.GetComponent<Sandworm>().Charging()) {
 				continue;
 			}
-			Vector3 point = transform.transform.position;
+			Vector3 point = wormTransform.position;
 			Vector3 viewPoint = Camera.main.WorldToScreenPoint(point);
 			viewPoint.y = -Screen.height - 150;
 			point.y = Camera.main.ScreenToWorldPoint(viewPoint).y;
-			transform.position = point;
+			wormTransform.position = point;
         }
 
 		mSnakeChargeTimer += EnemyTime.deltaTime;
@@ -657,8 +657,8 @@ public class LevelDirector : MonoBehaviour
 		
 		float currentAspect = (float) Screen.width / (float) Screen.height;
 		
-		float ratio = baseOrthographicSize * designAspect / currentAspect;
+		float adjustedSize = baseOrthographicSize * designAspect / currentAspect;
 		
-		camera.orthographicSize = ratio;
+		camera.orthographicSize = adjustedSize;
 	}
 }

@@ -82,8 +82,8 @@ public class MenuCustomize : MonoBehaviour {
 
       cell.transform.SetParent(container);
 
-      float bounds = (unlockables.Count / 2.0f) * 120.0f;
-      cell.transform.localPosition = new Vector3(i * 120 - bounds, 0, 0);
+      float halfWidth = (unlockables.Count / 2.0f) * 120.0f;
+      cell.transform.localPosition = new Vector3(i * 120 - halfWidth, 0, 0);
       cell.transform.localScale = new Vector3(0.005f, 0.005f, 1);
     }
   }
@@ -177,8 +177,8 @@ public class MenuCustomize : MonoBehaviour {
   }
 
   private void ScaleElementsBasedOnDistanceFromCenter(RectTransform contentRect) {
-    float boundsToUse = (contentRect.transform.childCount + 3) * 120;
-    contentRect.sizeDelta = new Vector2(boundsToUse, contentRect.sizeDelta.y);
+    float contentWidth = (contentRect.transform.childCount + 3) * 120;
+    contentRect.sizeDelta = new Vector2(contentWidth, contentRect.sizeDelta.y);
 
     for (int i = 0; i < contentRect.transform.childCount; i++) {
       RectTransform rectTransform = (RectTransform)contentRect.GetChild(i);

@@ -301,7 +301,7 @@ public class Avatar : MonoBehaviour {
         Everyplay.StopRecording();
     }
 
-    bool ShowMissionCompleteDailog()
+    bool ShowMissionCompleteDialog()
     {
         if (GameData.instance.missionsCompleteThisRun.Count > 0)
         {
@@ -331,7 +331,7 @@ public class Avatar : MonoBehaviour {
         GameData.instance.highScore = Mathf.Max(GameData.instance.score, GameData.instance.highScore);
         GameData.instance.lastScore = GameData.instance.score;
 
-        if (!ShowMissionCompleteDailog())
+        if (!ShowMissionCompleteDialog())
         {
             GameplayUI.instance.ShowMenu("MenuDefeat");
         }
@@ -419,9 +419,9 @@ public class Avatar : MonoBehaviour {
 
         if (launcher.associatedSprites.Length > 0)
         {
-            int random = UnityEngine.Random.Range(0, launcher.associatedSprites.Length);
+            int spriteIndex = UnityEngine.Random.Range(0, launcher.associatedSprites.Length);
             
-            rocket.GetComponent<Rocket>().sprite.sprite = launcher.associatedSprites[random];
+            rocket.GetComponent<Rocket>().sprite.sprite = launcher.associatedSprites[spriteIndex];
         }
 
         if (!aiControlled)
@@ -463,19 +463,19 @@ public class Avatar : MonoBehaviour {
 
     void ChangeSpriteBasedOnRotation()
     {
-        UnlockableData.UnlockableItem launcher = UnlockableData.instance.FindUnlockableItem(
+        UnlockableData.UnlockableItem character = UnlockableData.instance.FindUnlockableItem(
                                                       mAvatarIdentifier,
                                                       UnlockableData.UnlockableItemType.Character);
 
         Rigidbody body = GetComponent<Rigidbody>();
         if (body.velocity.magnitude > 20f)
         {
-            if (avatarSprite.sprite != launcher.associatedSprites[0])
+            if (avatarSprite.sprite != character.associatedSprites[0])
             {
                 avatarSprite.transform.localRotation = Quaternion.Euler(0f, 0f, 30f);
             }
 
-            avatarSprite.sprite = launcher.associatedSprites[0];
+            avatarSprite.sprite = character.associatedSprites[0];
 
             float angle = Mathf.Atan2(body.velocity.y, body.velocity.x) * Mathf.Rad2Deg - 90f * (Mathf.Sin(body.velocity.x) < 0f ? 2 : 1);
 

@@ -40,9 +40,9 @@ public class Rocket : MonoBehaviour
     
     void OnCollisionEnter(Collision collision) 
     {
-        string name = collision.collider.name;
+        string colliderName = collision.collider.name;
         
-        if (name == "BeamCannon" || name == "Chaser" || name == "Sandworm" || name == "Head" || name == "Body")
+        if (colliderName == "BeamCannon" || colliderName == "Chaser" || colliderName == "Sandworm" || colliderName == "Head" || colliderName == "Body")
         {
             return;
         }

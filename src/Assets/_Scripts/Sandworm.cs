@@ -95,10 +95,10 @@ public class Sandworm : MonoBehaviour
         float segmentLength = kSegmentLength;
         if (background)
         {
-            float piecesPerSegment = 3;
-            segmentLength += piecesPerSegment;
+            float extraSegmentLength = 3;
+            segmentLength += extraSegmentLength;
             
-            transform.position += Vector3.down * piecesPerSegment * kNumSegments;
+            transform.position += Vector3.down * extraSegmentLength * kNumSegments;
         }
         
         for (int i = 0; i < kNumSegments; i++)
@@ -299,7 +299,7 @@ public class Sandworm : MonoBehaviour
     
 	void Oscillate()
 	{
-        float front = 2.0f;
+        float oscillationRate = 2.0f;
         float horizMovement = 15.0f;     
 	    
         float stunMultiplier = 1.0f;
@@ -309,7 +309,7 @@ public class Sandworm : MonoBehaviour
             stunMultiplier = 5.0f;   
         }
         
-		mOscillationTimer += EnemyTime.deltaTime * front * stunMultiplier;
+		mOscillationTimer += EnemyTime.deltaTime * oscillationRate * stunMultiplier;
 		
         for (int i = 1; i < mControlPoints.Count - 1; i++)
         {

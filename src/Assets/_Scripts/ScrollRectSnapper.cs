@@ -10,7 +10,7 @@ public class ScrollRectSnapper : MonoBehaviour, IDragHandler, IEventSystemHandle
     private ScrollRect mScrollRect;
     private bool mDragging;
     private GameObject mSnappingObject;
-    private float mInitialInertia;
+    private float mInitialDecelerationRate;
     private float mDragDirection;
 
     public GameObject snappedObject
@@ -30,7 +30,7 @@ public class ScrollRectSnapper : MonoBehaviour, IDragHandler, IEventSystemHandle
     void Awake()
     {
         mScrollRect = GetComponent<ScrollRect>();
-        mInitialInertia = mScrollRect.decelerationRate;
+        mInitialDecelerationRate = mScrollRect.decelerationRate;
         if (!compensateForInertia) mScrollRect.inertia = false;
         mSnappingObject = FindSnapObject();
     }
@@ -39,13 +39,13 @@ public class ScrollRectSnapper : MonoBehaviour, IDragHandler, IEventSystemHandle
     {
         // Drag has started and is until the pointer release
         mDragging = true;
-        mScrollRect.decelerationRate = mInitialInertia;
+        mScrollRect.decelerationRate = mInitialDecelerationRate;
     }
 
     public void OnBeginDrag(PointerEventData eventData)
     {
         mDragging = true;
-        mScrollRect.decelerationRate = mInitialInertia;
+        mScrollRect.decelerationRate = mInitialDecelerationRate;
     }
 
     public void OnEndDrag(PointerEventData eventData)
@@ -65,7 +65,7 @@ public class ScrollRectSnapper : MonoBehaviour, IDragHandler, IEventSystemHandle
         {
             if (mScrollRect.decelerationRate > 0f && compensateForInertia)
             {
-                mScrollRect.decelerationRate -= Time.deltaTime * mInitialInertia * 2f;
+                mScrollRect.decelerationRate -= Time.deltaTime * mInitialDecelerationRate * 2f;
                 
                 if (mScrollRect.decelerationRate < 0f)
                 {
@@ -75,18 +75,18 @@ public class ScrollRectSnapper : MonoBehaviour, IDragHandler, IEventSystemHandle
             }
             else
             {
-                var step = Mathf.Abs(mSnappingObject.transform.localPosition.x + mScrollRect.content.localPosition.x);
+                var distance = Mathf.Abs(mSnappingObject.transform.localPosition.x + mScrollRect.content.localPosition.x);
                 var deltaTime = Time.deltaTime;
                 
                 // dial in snapping at the end
-                if (step < 0.01f)
+                if (distance < 0.01f)
                 {
                     mDragging = false;
                     deltaTime = 1f / snapSpeed;
                 }
 
                 var sign = Mathf.Sign(mSnappingObject.transform.localPosition.x + mScrollRect.content.localPosition.x);
-                mScrollRect.content.localPosition = mScrollRect.content.localPosition + Vector3.left * step * deltaTime* sign * snapSpeed;
+                mScrollRect.content.localPosition = mScrollRect.content.localPosition + Vector3.left * distance * deltaTime* sign * snapSpeed;
             }
         }
     }
@@ -95,12 +95,12 @@ public class ScrollRectSnapper : MonoBehaviour, IDragHandler, IEventSystemHandle
     {
         mSnappingObject = null;
         mDragging = false;
-        mInitialInertia = mScrollRect.decelerationRate;
+        mInitialDecelerationRate = mScrollRect.decelerationRate;
     }
 
     void OnEnable()
     {
-        mInitialInertia = mScrollRect.decelerationRate;
+        mInitialDecelerationRate = mScrollRect.decelerationRate;
         mSnappingObject = FindSnapObject();
     }
 
@@ -112,15 +112,15 @@ public class ScrollRectSnapper : MonoBehaviour, IDragHandler, IEventSystemHandle
         for (int i = 0; i < mScrollRect.content.childCount; i++)
         {
             var t = mScrollRect.content.GetChild(i);
-            var step = Mathf.Abs(t.localPosition.x + mScrollRect.content.localPosition.x);
+            var distance = Mathf.Abs(t.localPosition.x + mScrollRect.content.localPosition.x);
             var sign = Mathf.Sign(t.localPosition.x + mScrollRect.content.localPosition.x);
 
-            if (step < minDistance)
+            if (distance < minDistance)
             {
                 if (Mathf.Approximately(direction, 0f) || 
-                    (Mathf.Approximately(direction, sign) && step > minSnapDistance))
+                    (Mathf.Approximately(direction, sign) && distance > minSnapDistance))
                 {
-                    minDistance = step;
+                    minDistance = distance;
                     snapObject = t.gameObject;
                 }
             }

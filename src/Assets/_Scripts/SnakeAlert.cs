@@ -24,7 +24,7 @@ public class SnakeAlert : MonoBehaviour {
         {
             // shake
             float angle = Random.Range(-10.0f, 10.0f);
-            image.transform.localRotation = Quaternion.Euler(0, 0, 0 + angle);
+            image.transform.localRotation = Quaternion.Euler(0, 0, angle);
         }
         else
         {

@@ -161,21 +161,21 @@ public class MenuDefeat : MonoBehaviour
 
 	private void ChooseOfferLevel()
 	{
-		List<int> offerIndices = new List<int>();
+		List<int> offerLevels = new List<int>();
 
-		offerIndices.Add( 0 );
+		offerLevels.Add( 0 );
 
 		if ( GameData.instance.coins > GameData.kUncommonCost )
 		{
-			for ( int i = 0; i < 3; i++ ) offerIndices.Add( 1 );
+			for ( int i = 0; i < 3; i++ ) offerLevels.Add( 1 );
 		}
 
 		if ( GameData.instance.coins > GameData.kRareCost )
 		{
-			for ( int i = 0; i < 9; i++ ) offerIndices.Add( 2 );
+			for ( int i = 0; i < 9; i++ ) offerLevels.Add( 2 );
 		}
 
-		mOfferLevel = offerIndices[ Random.Range( 0, offerIndices.Count ) ];
+		mOfferLevel = offerLevels[ Random.Range( 0, offerLevels.Count ) ];
 
 		string cost = string.Empty;
 		string characterLevel = string.Empty;

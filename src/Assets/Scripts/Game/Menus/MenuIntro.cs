@@ -162,8 +162,8 @@ public class MenuIntro : MonoBehaviour
 			return;
 		}
 
-		CanvasGroup buttonCanvasGroup = this.GetComponent<CanvasGroup>();
-		buttonCanvasGroup.alpha -= Time.deltaTime * 2.0f;
+		CanvasGroup menuCanvasGroup = this.GetComponent<CanvasGroup>();
+		menuCanvasGroup.alpha -= Time.deltaTime * 2.0f;
 	}
 
 	private void UpdateIntroAnimation()
@@ -235,12 +235,12 @@ public class MenuIntro : MonoBehaviour
 			rotChain.play();
 
 			
-			GoTweenChain cameraTweenChain = new GoTweenChain();
-			cameraTweenChain.autoRemoveOnComplete = true;
-			cameraTweenChain.append( mLogoContainer.transform.scaleTo( 0.4f, 2.0f ) );
-			cameraTweenChain.append( mLogoContainer.transform.scaleTo( 0.1f, 1.0f) );
-			cameraTweenChain.setOnCompleteHandler( OnRotationsFinished );
-			cameraTweenChain.play();
+			GoTweenChain logoScaleChain = new GoTweenChain();
+			logoScaleChain.autoRemoveOnComplete = true;
+			logoScaleChain.append( mLogoContainer.transform.scaleTo( 0.4f, 2.0f ) );
+			logoScaleChain.append( mLogoContainer.transform.scaleTo( 0.1f, 1.0f) );
+			logoScaleChain.setOnCompleteHandler( OnRotationsFinished );
+			logoScaleChain.play();
 		}
 	}
 
@@ -251,17 +251,17 @@ public class MenuIntro : MonoBehaviour
 		GoTweenChain rotChain = new GoTweenChain();
 		rotChain.autoRemoveOnComplete = true;
 
-		GoTween goTween = mLogoContainer.transform.localRotationTo( 0.4f, new Vector3( 0, 0, -30 ) );
-		GoTween goTween2 = mLogoContainer.transform.localRotationTo ( 0.3f, new Vector3( 0, 0, 10) );
-		GoTween goTween3 = mLogoContainer.transform.localRotationTo( 0.1f, new Vector3( 0, 0, 0 ) );
+		GoTween tiltTween = mLogoContainer.transform.localRotationTo( 0.4f, new Vector3( 0, 0, -30 ) );
+		GoTween swingBackTween = mLogoContainer.transform.localRotationTo ( 0.3f, new Vector3( 0, 0, 10) );
+		GoTween settleTween = mLogoContainer.transform.localRotationTo( 0.1f, new Vector3( 0, 0, 0 ) );
 
-		goTween.setOnCompleteHandler( OnSingleFallFinished );
-		goTween2.setOnCompleteHandler( OnSingleFallFinished );
-		goTween3.setOnCompleteHandler( OnSingleFallFinished );
+		tiltTween.setOnCompleteHandler( OnSingleFallFinished );
+		swingBackTween.setOnCompleteHandler( OnSingleFallFinished );
+		settleTween.setOnCompleteHandler( OnSingleFallFinished );
 
-		rotChain.append( goTween );
-		rotChain.append( goTween2 );
-		rotChain.append( goTween3 );
+		rotChain.append( tiltTween );
+		rotChain.append( swingBackTween );
+		rotChain.append( settleTween );
 		rotChain.setOnCompleteHandler( OnRotationsFinished );
 		rotChain.play();
 	}
@@ -273,12 +273,12 @@ public class MenuIntro : MonoBehaviour
 
 	private void CreateExplosion()
 	{
-		Vector3 logoScreenPosition = Camera.main.ScreenToWorldPoint( mLogoStartPosition ) + Vector3.down * 75;
+		Vector3 explosionCenter = Camera.main.ScreenToWorldPoint( mLogoStartPosition ) + Vector3.down * 75;
 		Vector3 dimension = new Vector3( 150, 50, 0 );
 
 		GameObject explosion = GameObject.Instantiate( explosionPrefab );
-		float x = Random.Range( logoScreenPosition.x - dimension.x, logoScreenPosition.x + dimension.x );
-		float y = Random.Range( logoScreenPosition.y - dimension.y, logoScreenPosition.y + dimension.y );
+		float x = Random.Range( explosionCenter.x - dimension.x, explosionCenter.x + dimension.x );
+		float y = Random.Range( explosionCenter.y - dimension.y, explosionCenter.y + dimension.y );
 		
 		explosion.transform.position = new Vector3( x, y, 0 );
 		explosion.GetComponent<Animator>().speed = Random.Range( 0.5f, 1.0f );
@@ -298,11 +298,11 @@ public class MenuIntro : MonoBehaviour
 
 	private void ShowRateDialogIfNecessary()
 	{
-		if (GameData.instance.lastRateDialogVersion < 1 && GameData.instance.sessionsPlayedThisVersion > 7)
+		if (GameData.instance.lastRateDialogVersion < GameData.kCurrentVersion && GameData.instance.sessionsPlayedThisVersion > 7)
 		{
-			string dialog = EMLocalizedText.Get("[RATE]");
+			string rateMessage = EMLocalizedText.Get("[RATE]");
 
-			SimpleDialog dialogMenu = GameplayUI.instance.ShowDialog("MenuDialogYesNo", dialog, null);
+			SimpleDialog dialogMenu = GameplayUI.instance.ShowDialog("MenuDialogYesNo", rateMessage, null);
 			dialogMenu.buttonPressed += OnRateDialogButtonPressed;
         }
     }
@@ -317,7 +317,7 @@ public class MenuIntro : MonoBehaviour
 			Game.instance.SendAnalyticEvent("RateOKPressed");
 		}
 
-		GameData.instance.lastRateDialogVersion = 1;
+		GameData.instance.lastRateDialogVersion = GameData.kCurrentVersion;
 		dialog.buttonPressed -= OnRateDialogButtonPressed;
 		GameData.instance.Save();
     }

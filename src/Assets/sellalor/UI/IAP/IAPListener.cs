@@ -48,8 +48,8 @@ public class IAPListener : MonoBehaviour {
 
         if (id.StartsWith("launcher"))
 		{
-			int charIndex = int.Parse(id.Replace("launcher", ""));
-			GameData.instance.UnlockLauncher(charIndex);
+			int launcherIndex = int.Parse(id.Replace("launcher", ""));
+			GameData.instance.UnlockLauncher(launcherIndex);
 		}
 		GameData.instance.Save();
 
