@@ -251,7 +251,7 @@ public class LevelDirector : MonoBehaviour
                 return false;
             }
 			if (hazard.isEnergyBall) {
-				if (avatar.transform.position.y + 50f < enemyTransform.position.y) {
+				if (avatar.transform.position.y + 50f < enemyPosition.y) {
                     return false;
                 }
             }
